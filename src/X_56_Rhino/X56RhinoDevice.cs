@@ -85,6 +85,7 @@ namespace X_56_Rhino
 		public void BroadcastLedBrightness(int value)
 		{
 			if (Control == null) return;
+			((LedBrightnessFeature)Features[RHINO_LED_BRIGHTNESS]).Brightness = (byte)value;
 			Control.SetFeature(Features[RHINO_LED_BRIGHTNESS].GetCommand(REPORT_TYPE_SET, FUNCTION_ID_VIRTUAL_MASTER_GROUP));
 		}
 	}
