@@ -208,30 +208,31 @@ namespace ProFlightCombat.Rhino.Devices
 		/// </summary>
 		private Boolean Release(Device device)
 		{
+			Device released = null;
 			if (device == null)
 			{
 				return false;
 			}
-			Boolean released = false;
 			if (Control != null && Control.LinkName == device.LinkName)
 			{
-				Control.Dispose();
+				released = Control;
 				Control = null;
-				released = true;
 			}
 			if (HidReport != null && HidReport.LinkName == device.LinkName)
 			{
-				HidReport.Dispose();
+				released = HidReport;
 				HidReport = null;
-				released = true;
 			}
 			if (Bulk != null && Bulk.LinkName == device.LinkName)
 			{
-				Bulk.Dispose();
+				released = Bulk;
 				Bulk = null;
-				released = true;
 			}
-			return released;
+			if (released != null)
+			{
+				released.Dispose();
+			}
+			return released != null;
 		}
 	}
 }
