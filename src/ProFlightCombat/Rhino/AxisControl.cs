@@ -31,8 +31,13 @@ namespace ProFlightCombat.Rhino
 		{
 			BitCount = bitCount;
 			Radio = radio;
-			CurrentValues = new CurveValues(values.HidId, values.CurveType, values.UpperSaturation, values.LowerSaturation, values.Deadzone, values.Centre, values.Curvature);
-			StoredValues = new CurveValues(values.HidId, values.CurveType, values.UpperSaturation, values.LowerSaturation, values.Deadzone, values.Centre, values.Curvature);
+			CurrentValues = Copy(values);
+			StoredValues = Copy(values);
+		}
+
+		private static CurveValues Copy(CurveValues values)
+		{
+			return new CurveValues(values.HidId, values.CurveType, values.UpperSaturation, values.LowerSaturation, values.Deadzone, values.Centre, values.Curvature);
 		}
 
 		public void UpdateProgressRadioButttonState()
