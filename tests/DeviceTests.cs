@@ -114,6 +114,8 @@ namespace X_56_Rhino.Tests
 			device.Brightness = 10;
 			device.BroadcastLedBrightness(75);
 			Assert.Equal(new byte[] { 2, 9, 1, 75 }, PartReport("B1", 2, 4));
+			Assert.Throws<ArgumentOutOfRangeException>(() => device.BroadcastLedBrightness(101));
+			Assert.Equal(new byte[] { 2, 9, 1, 75 }, PartReport("B1", 2, 4));
 		}
 
 		[Fact]

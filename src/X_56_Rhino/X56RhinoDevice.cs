@@ -80,11 +80,16 @@ namespace X_56_Rhino
 
 		/// <summary>
 		/// This sends the same set command as Brightness but addresses
-		/// FUNCTION_ID_VIRTUAL_MASTER_GROUP instead of 0. It does nothing without a Control.
+		/// FUNCTION_ID_VIRTUAL_MASTER_GROUP instead of 0, with the same 0..100 check. It does
+		/// nothing without a Control.
 		/// </summary>
 		public void BroadcastLedBrightness(int value)
 		{
 			if (Control == null) return;
+			if (value < 0 || value > 100)
+			{
+				throw new ArgumentOutOfRangeException("value", "Brightness values are from 0 to 100");
+			}
 			((LedBrightnessFeature)Features[RHINO_LED_BRIGHTNESS]).Brightness = (byte)value;
 			Control.SetFeature(Features[RHINO_LED_BRIGHTNESS].GetCommand(REPORT_TYPE_SET, FUNCTION_ID_VIRTUAL_MASTER_GROUP));
 		}
