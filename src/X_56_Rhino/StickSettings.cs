@@ -199,7 +199,7 @@ namespace X_56_Rhino
 			// Stored values are brought into line with the calibrated current values before the
 			// radio button state is refreshed.
 			ax.StoredValues.CopyCurveValues(ax.CurrentValues);
-			ax.UpdateProgressRadioButttonState();
+			ax.UpdateProgressRadioButtonState();
 		}
 	}
 }

@@ -12,7 +12,7 @@ namespace ProFlightCombat.Rhino
 		public Int32 BitCount { get; private set; }
 		public CurveValues CurrentValues { get; private set; }
 		public CurveValues StoredValues { get; private set; }
-		public ProgressRadioButtton Radio { get; private set; }
+		public ProgressRadioButton Radio { get; private set; }
 
 		public UInt32 HidId
 		{
@@ -27,7 +27,7 @@ namespace ProFlightCombat.Rhino
 		/// <summary>
 		/// Both copies are new objects, so the caller may reuse its values for the next axis.
 		/// </summary>
-		public AxisControl(Int32 bitCount, ProgressRadioButtton radio, CurveValues values)
+		public AxisControl(Int32 bitCount, ProgressRadioButton radio, CurveValues values)
 		{
 			BitCount = bitCount;
 			Radio = radio;
@@ -40,7 +40,7 @@ namespace ProFlightCombat.Rhino
 			return new CurveValues(values.HidId, values.CurveType, values.UpperSaturation, values.LowerSaturation, values.Deadzone, values.Centre, values.Curvature);
 		}
 
-		public void UpdateProgressRadioButttonState()
+		public void UpdateProgressRadioButtonState()
 		{
 			Radio.InProgress = IsModified;
 		}

@@ -47,7 +47,7 @@ namespace ProFlightCombat.Rhino
 				{
 					m_device.ReadAxisCurve(axis.StoredValues);
 					axis.CurrentValues.CopyCurveValues(axis.StoredValues);
-					axis.UpdateProgressRadioButttonState();
+					axis.UpdateProgressRadioButtonState();
 				}
 				ShowSelectedAxis();
 				Raise(EnableUi);
@@ -55,7 +55,7 @@ namespace ProFlightCombat.Rhino
 			}
 		}
 
-		public void AddAxis(int bitCount, ProgressRadioButtton radio, Pr0fileEditorForms.CurveValues values, bool isSelected)
+		public void AddAxis(int bitCount, ProgressRadioButton radio, Pr0fileEditorForms.CurveValues values, bool isSelected)
 		{
 			m_axes.Add(new AxisControl(bitCount, radio, values));
 			radio.Checked += Event_Radio_Checked;
@@ -81,7 +81,7 @@ namespace ProFlightCombat.Rhino
 				{
 					m_device.WriteAxisCurve(axis.CurrentValues);
 					axis.StoredValues.CopyCurveValues(axis.CurrentValues);
-					axis.UpdateProgressRadioButttonState();
+					axis.UpdateProgressRadioButtonState();
 				}
 			}
 			Raise(DisableApply);
@@ -92,7 +92,7 @@ namespace ProFlightCombat.Rhino
 			foreach (AxisControl axis in m_axes)
 			{
 				axis.CurrentValues.CopyCurveValues(axis.StoredValues);
-				axis.UpdateProgressRadioButttonState();
+				axis.UpdateProgressRadioButtonState();
 			}
 			ShowSelectedAxis();
 			Raise(DisableApply);
@@ -125,7 +125,7 @@ namespace ProFlightCombat.Rhino
 		/// </summary>
 		private void Event_CurveEditor_ValuesChanged(object sender, EventArgs e)
 		{
-			m_selectedAxis.UpdateProgressRadioButttonState();
+			m_selectedAxis.UpdateProgressRadioButtonState();
 			Raise(m_axes.Exists(axis => axis.IsModified) ? EnableApply : DisableApply);
 		}
 	}

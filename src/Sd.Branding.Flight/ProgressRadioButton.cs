@@ -6,7 +6,7 @@ namespace ProFlightCombat.Components
 	/// <summary>
 	/// An axis radio that marks changes not yet applied with a " *" after its text.
 	/// </summary>
-	public class ProgressRadioButtton : RadioButton
+	public class ProgressRadioButton : RadioButton
 	{
 		private string m_text;
 		private Boolean m_inProgress;
