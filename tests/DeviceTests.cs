@@ -1,5 +1,5 @@
 using System;
-using Pr0fileEditorForms;
+using ProfileEditorForms;
 using ProFlightCombat.Rhino.Devices;
 using X_56_Rhino;
 using Xunit;

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
-using Pr0fileEditorForms;
+using ProfileEditorForms;
 
 namespace ProFlightCombat.Components
 {

@@ -7,7 +7,7 @@ using ProFlightCombat.Rhino;
 using ProFlightCombat.Rhino.Devices;
 using ProFlightCombat.Rhino.Pages;
 using Zalvazo.WPF_ControlLib;
-using Pr0fileEditorForms;
+using ProfileEditorForms;
 
 namespace X_56_Rhino
 {

@@ -1,6 +1,6 @@
 using System;
 using ProFlightCombat.Components;
-using Pr0fileEditorForms;
+using ProfileEditorForms;
 
 namespace ProFlightCombat.Rhino
 {

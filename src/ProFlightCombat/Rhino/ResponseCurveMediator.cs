@@ -55,7 +55,7 @@ namespace ProFlightCombat.Rhino
 			}
 		}
 
-		public void AddAxis(int bitCount, ProgressRadioButton radio, Pr0fileEditorForms.CurveValues values, bool isSelected)
+		public void AddAxis(int bitCount, ProgressRadioButton radio, ProfileEditorForms.CurveValues values, bool isSelected)
 		{
 			m_axes.Add(new AxisControl(bitCount, radio, values));
 			radio.Checked += Event_Radio_Checked;

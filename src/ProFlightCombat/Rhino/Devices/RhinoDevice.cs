@@ -3,7 +3,7 @@ using System.Buffers.Binary;
 using System.Collections.Generic;
 using Zalvazo.Devices;
 using Zalvazo.Devices.WinUSB;
-using Pr0fileEditorForms;
+using ProfileEditorForms;
 using ProFlightCombat.Rhino.Devices.Features;
 
 namespace ProFlightCombat.Rhino.Devices

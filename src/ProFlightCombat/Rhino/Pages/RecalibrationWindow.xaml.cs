@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using Pr0fileEditorForms;
+using ProfileEditorForms;
 using ProFlightCombat.Rhino.Devices;
 
 namespace ProFlightCombat.Rhino.Pages

@@ -10,7 +10,7 @@ using Zalvazo;
 using Zalvazo.Devices;
 using Zalvazo.Helpers;
 using Zalvazo.Devices.WinUSB;
-using Pr0fileEditorForms;
+using ProfileEditorForms;
 using ProFlightCombat.Rhino.Devices;
 using X_56_Rhino;
 using X_56_Rhino.Pages;

@@ -2,7 +2,7 @@
 // Each value is per mille of the axis range.
 using System;
 
-namespace Pr0fileEditorForms
+namespace ProfileEditorForms
 {
 	public class CurveValues
 	{
