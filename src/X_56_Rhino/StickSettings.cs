@@ -28,7 +28,7 @@ namespace X_56_Rhino
 		/// <summary>
 		/// One args instance is built once and raised again on every Back click.
 		/// </summary>
-		private RoutedEventArgs w_backButtonEventArgs = new RoutedEventArgs(BackClickedEvent);
+		private RoutedEventArgs m_backButtonEventArgs = new RoutedEventArgs(BackClickedEvent);
 		private ResponseCurveMediator m_mediator;
 
 		public event RoutedEventHandler BackClicked
@@ -130,7 +130,7 @@ namespace X_56_Rhino
 
 		private void Event_BackButton_Click(object sender, RoutedEventArgs e)
 		{
-			RaiseEvent(w_backButtonEventArgs);
+			RaiseEvent(m_backButtonEventArgs);
 		}
 
 		private void Event_ApplyButton_Click(object sender, RoutedEventArgs e)

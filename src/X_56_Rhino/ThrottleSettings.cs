@@ -15,7 +15,7 @@ namespace X_56_Rhino
 	public partial class ThrottleSettings : UserControl
 	{
 		public static readonly RoutedEvent BackClickedEvent = EventManager.RegisterRoutedEvent("BackClicked",RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(ThrottleSettings));
-		private RoutedEventArgs w_backButtonEventArgs = new RoutedEventArgs(BackClickedEvent);
+		private RoutedEventArgs m_backButtonEventArgs = new RoutedEventArgs(BackClickedEvent);
 
 		private ResponseCurveMediator m_mediator;
 
@@ -127,7 +127,7 @@ namespace X_56_Rhino
 
 		private void Event_BackButton_Click(object sender, RoutedEventArgs e)
 		{
-			RaiseEvent(w_backButtonEventArgs);
+			RaiseEvent(m_backButtonEventArgs);
 		}
 
 		private void Event_ApplyButton_Click(object sender, RoutedEventArgs e)
