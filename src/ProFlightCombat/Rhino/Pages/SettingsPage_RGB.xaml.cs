@@ -99,7 +99,7 @@ namespace ProFlightCombat.Rhino.Pages
         {
             // Packs vid into the high 16 bits and pid into the low 16, so 0x0738 and 0x2221 give
             // 0x07382221, and each vid/pid pair maps to its own id.
-            return (UInt32)((vid << 16) + (UInt32)pid);
+            return (UInt32)((vid << 16) + pid);
         }
 
         void ResetAnimations()
@@ -208,11 +208,10 @@ namespace ProFlightCombat.Rhino.Pages
             foreach (X56RhinoDevice device in m_rhinoDevices)
             {
                 // Devices without a control interface cannot receive the feature report, so they
-                // are skipped. On this page AddControl is only ever given a HidDevice, and the
-                // cast relies on that.
+                // are skipped.
                 if (device.Control != null && device.GroupId == m_groupId)
                 {
-                    ((HidDevice)device.Control).SetFeature (FeatureIds.SaveToEepromPacket());
+                    device.Control.SetFeature (FeatureIds.SaveToEepromPacket());
                 }
             }
         }
@@ -262,7 +261,7 @@ namespace ProFlightCombat.Rhino.Pages
                         continue;
                     }
 
-                    switch (((Device)device.HidReport).Pid)
+                    switch (device.HidReport.Pid)
                     {
                         case StickPid:
                             {
