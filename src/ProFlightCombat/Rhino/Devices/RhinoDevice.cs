@@ -124,11 +124,11 @@ namespace ProFlightCombat.Rhino.Devices
 			byte[] report = new byte[AXIS_CURVE_REPORT_LENGTH];
 			report[0] = (byte)values.HidId;
 			report[1] = FeatureIds.REQUEST_SET;
-			report[3] = (byte)values.CurveType;
+			report[FeatureIds.HEADER_LENGTH] = (byte)values.CurveType;
 			Int32[] curve = { values.UpperSaturation, values.LowerSaturation, values.Deadzone, values.Centre, values.Curvature };
 			for (int i = 0; i < curve.Length; i++)
 			{
-				BinaryPrimitives.WriteInt16LittleEndian(new Span<byte>(report, 4 + 2 * i, 2), (Int16)curve[i]);
+				BinaryPrimitives.WriteInt16LittleEndian(new Span<byte>(report, FeatureIds.HEADER_LENGTH + 1 + 2 * i, 2), (Int16)curve[i]);
 			}
 			Control.SetFeature(report);
 		}
@@ -143,7 +143,7 @@ namespace ProFlightCombat.Rhino.Devices
 			{
 				return;
 			}
-			values.CurveType = (AxisResponseCurve.CurveType)report[3];
+			values.CurveType = (AxisResponseCurve.CurveType)report[FeatureIds.HEADER_LENGTH];
 			values.UpperSaturation = ReadInt16(report, 0);
 			values.LowerSaturation = ReadInt16(report, 1);
 			values.Deadzone = ReadInt16(report, 2);
@@ -160,7 +160,7 @@ namespace ProFlightCombat.Rhino.Devices
 
 		private static Int16 ReadInt16(byte[] report, int index)
 		{
-			return BinaryPrimitives.ReadInt16LittleEndian(new ReadOnlySpan<byte>(report, 4 + 2 * index, 2));
+			return BinaryPrimitives.ReadInt16LittleEndian(new ReadOnlySpan<byte>(report, FeatureIds.HEADER_LENGTH + 1 + 2 * index, 2));
 		}
 
 		private Boolean IsSamePart(Device device)
