@@ -77,7 +77,7 @@ namespace X_56_Rhino
 
 		private void InitializeAxis()
 		{
-			// throtttle settings
+			// throttle settings
 			CurveValues values = new CurveValues(0x00010030, AxisResponseCurve.CurveType.Throttle, 1000, 1000, 0, 500, 0);
 			// One CurveValues instance is reused, and only HidId changes between calls. These ids
 			// repeat the stick screen's ids, but each screen has its own mediator.

@@ -56,7 +56,7 @@ namespace ProFlightCombat.Rhino.Pages
             // Create a read only collection
             m_rhinoDevicesReadOnly = new ReadOnlyCollection<X56RhinoDevice> (m_rhinoDevices);
 
-            // Set up our device listerners
+            // Set up our device listeners
             m_bulkDevices = new DeviceList (DataBulkEndpointDevice.InterfaceGuid);
             m_hidDevices = new DeviceList (HidDevice.InterfaceGuid);
             m_bulkDevices.OnDeviceAdded += Event_BulkDevices_OnDeviceAdded;
